@@ -16,11 +16,10 @@ namespace StagSP {
         /// </summary>
         internal static OfficeVersion CurrentOfficeVersion {
             get {
-                double vn = 0;
                 using (RegistryKey r = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Office"))
                     return new OfficeVersion {
                         VersionNumber = r?.GetSubKeyNames()
-                            .Where(k => double.TryParse(k, NumberStyles.Float, CultureInfo.InvariantCulture, out vn))
+                            .Where(k => double.TryParse(k, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
                             .OrderByDescending(k => double.Parse(k, CultureInfo.InvariantCulture))
                             .FirstOrDefault()
                     };
